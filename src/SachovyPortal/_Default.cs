@@ -795,6 +795,35 @@ namespace SachovyPortal
             PlaceHolder1.Controls.Add(msg);
         }
 
+        protected void Login1_Authenticate(object sender, System.Web.UI.WebControls.AuthenticateEventArgs e)
+        {
+            e.Authenticated = SiteAuthenticate(Login1.UserName, Login1.Password);
+        }
+
+        protected void CreateUserButton_Click(object sender, System.EventArgs e)
+        {
+            System.Web.UI.WebControls.RadioButtonList gender =
+                (System.Web.UI.WebControls.RadioButtonList)step1.ContentTemplateContainer.FindControl("Gender");
+            if (CreateUserWizard_CreateUser(pole("UserName"), pole("Password"), pole("FirstName"), pole("LastName"),
+                pole("Email"), pole("Country"), pole("City"), pole("Birth"), bool.Parse(gender.SelectedValue)))
+                oznam("Registrácia prebehla úspešne, môžete sa prihlásiť.");
+            else
+                oznam("Registrácia sa nepodarila: prezývka je obsadená alebo dátum narodenia nie je správny.");
+        }
+
+        private string pole(string id)
+        {
+            return ((System.Web.UI.WebControls.TextBox)step1.ContentTemplateContainer.FindControl(id)).Text;
+        }
+
+        private void oznam(string text)
+        {
+            PlaceHolder1.Controls.Clear();
+            System.Web.UI.WebControls.Label msg = new System.Web.UI.WebControls.Label();
+            msg.Text = text;
+            PlaceHolder1.Controls.Add(msg);
+        }
+
         protected void registrovat()
         {
             PlaceHolder1.Controls.Clear();

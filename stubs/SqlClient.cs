@@ -1,0 +1,129 @@
+// Stand-in for SQL Server Express: the members of System.Data.SqlClient that the portal calls,
+// handing on to Mono.Data.Sqlite on the file that AttachDBFilename names (|DataDirectory| is the
+// site's App_Data). When that file does not exist yet, it is made from the schema beside it
+// (same name, .sql). Kept from SQL Server: whole numbers come back as Int32, names in reader["..."]
+// ignore case, datetime columns come back as DateTime and sort as dates (collation DATUM).
+using System.Collections.Generic;
+using System.IO;
+using Mono.Data.Sqlite;
+
+namespace System.Data.SqlClient
+{
+    [SqliteFunction(Name = "DATUM", FuncType = FunctionType.Collation)]
+    public class DatumCollation : SqliteFunction
+    {
+        public override int Compare(string x, string y)
+        {
+            return DateTime.Parse(x).CompareTo(DateTime.Parse(y));
+        }
+    }
+
+    public class SqlConnection
+    {
+        private static readonly object createLock = new object();
+        private readonly string file;
+        internal SqliteConnection inner;
+
+        static SqlConnection()
+        {
+            SqliteFunction.RegisterFunction(typeof(DatumCollation));
+        }
+
+        public SqlConnection(string connectionString)
+        {
+            string dataDirectory = AppDomain.CurrentDomain.GetData("DataDirectory") as string
+                ?? Path.Combine(Web.HttpRuntime.AppDomainAppPath, "App_Data");
+            foreach (string part in connectionString.Split(';'))
+                if (part.StartsWith("AttachDBFilename=", StringComparison.OrdinalIgnoreCase))
+                    file = Path.Combine(dataDirectory, part.Substring(17).Replace("|DataDirectory|", ""));
+        }
+
+        public void Open()
+        {
+            lock (createLock)
+            {
+                bool create = !File.Exists(file);
+                inner = new SqliteConnection("Data Source=" + file);
+                inner.Open();
+                if (create)
+                    new SqliteCommand(File.ReadAllText(Path.ChangeExtension(file, ".sql")), inner).ExecuteNonQuery();
+            }
+        }
+
+        public void Close()
+        {
+            inner.Close();
+        }
+    }
+
+    public class SqlCommand
+    {
+        private readonly SqliteCommand inner;
+        private readonly SqlConnection connection;
+
+        public SqlCommand(string query, SqlConnection conn)
+        {
+            inner = new SqliteCommand(query);
+            connection = conn;
+        }
+
+        public SqliteParameterCollection Parameters
+        {
+            get { return inner.Parameters; }
+        }
+
+        public int ExecuteNonQuery()
+        {
+            inner.Connection = connection.inner;
+            return inner.ExecuteNonQuery();
+        }
+
+        public object ExecuteScalar()
+        {
+            inner.Connection = connection.inner;
+            return inner.ExecuteScalar();
+        }
+
+        public SqlDataReader ExecuteReader()
+        {
+            inner.Connection = connection.inner;
+            SqlDataReader result = new SqlDataReader();
+            using (SqliteDataReader r = inner.ExecuteReader())
+            {
+                while (r.Read())
+                {
+                    Dictionary<string, object> row = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+                    for (int i = 0; i < r.FieldCount; i++)
+                    {
+                        object value = r.IsDBNull(i) ? DBNull.Value
+                            : r.GetFieldType(i) == typeof(DateTime) ? DateTime.Parse(r.GetString(i))
+                            : r.GetValue(i);
+                        row[r.GetName(i)] = value is long ? (int)(long)value : value;
+                    }
+                    result.rows.Add(row);
+                }
+            }
+            return result;
+        }
+    }
+
+    public class SqlDataReader
+    {
+        internal readonly List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
+        private int current = -1;
+
+        public bool Read()
+        {
+            return ++current < rows.Count;
+        }
+
+        public object this[string name]
+        {
+            get { return rows[current][name]; }
+        }
+
+        public void Close()
+        {
+        }
+    }
+}

@@ -1,0 +1,131 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+// Starts the site as start.sh does, on its own port, over a copy of the web root with a fresh database.
+public class Site : IDisposable
+{
+    public const int Port = 18080;
+    public static readonly string Repo = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
+    public readonly string Root = Path.Combine(Path.GetTempPath(), "portal-test-" + Guid.NewGuid().ToString("N"));
+    readonly Process server;
+    static int users;
+
+    public Site()
+    {
+        string web = Path.Combine(Repo, "src/SachovyPortal");
+        foreach (string f in Directory.GetFiles(web, "*", SearchOption.AllDirectories))
+        {
+            string rel = Path.GetRelativePath(web, f);
+            if (rel.StartsWith("bin") || rel.EndsWith(".mdf") || rel.Contains(".mdf-")) continue;
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(Root, rel)));
+            File.Copy(f, Path.Combine(Root, rel));
+        }
+        var start = new ProcessStartInfo(Path.Combine(Repo, "start.sh")) { RedirectStandardOutput = true };
+        start.Environment["PORT"] = Port.ToString();
+        start.Environment["SITE"] = Root;
+        server = Process.Start(start);
+        server.OutputDataReceived += (s, e) => { };
+        server.BeginOutputReadLine();
+        for (int i = 0; ; i++)
+        {
+            try { if (new Browser().Get("Default.aspx").Contains("Nikto nie je prihlásený")) return; }
+            catch (HttpRequestException) when (i < 180) { }
+            Thread.Sleep(1000);
+        }
+    }
+
+    public string Sql(string query) =>
+        Process.Start(new ProcessStartInfo("sqlite3", new[] { Path.Combine(Root, "App_Data/SachovyPortal.mdf"), query })
+            { RedirectStandardOutput = true }).StandardOutput.ReadToEnd().Trim();
+
+    // registers a new user and returns a browser logged in as that user
+    public Browser User(string nick = null)
+    {
+        nick ??= "hrac" + Interlocked.Increment(ref users) + Guid.NewGuid().ToString("N")[..6];
+        var b = new Browser { Nick = nick };
+        Assert.Contains("Registrácia prebehla úspešne", b.Register(nick, "1990-05-01"));
+        Assert.Contains("Prihlásený: " + nick, b.Login(nick, "heslo"));
+        return b;
+    }
+
+    public void Dispose()
+    {
+        server.Kill(true);
+        Directory.Delete(Root, true);
+    }
+}
+
+[CollectionDefinition("site")]
+public class SiteCollection : ICollectionFixture<Site> { }
+
+public class Browser
+{
+    readonly HttpClient http = new(new HttpClientHandler { CookieContainer = new CookieContainer() })
+        { BaseAddress = new Uri($"http://127.0.0.1:{Site.Port}/") };
+    public string Page = "", Url = "Default.aspx", Nick;
+
+    public string Get(string url) => Send(url, null);
+
+    string Send(string url, HttpContent content)
+    {
+        var response = (content == null ? http.GetAsync(url) : http.PostAsync(url, content)).GetAwaiter().GetResult();
+        Url = response.RequestMessage.RequestUri.PathAndQuery.TrimStart('/');
+        Page = response.Content.ReadAsStringAsync().Result;
+        Assert.True(response.IsSuccessStatusCode, Text);
+        return Page;
+    }
+
+    public string Text => WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(Page, "<script.*?</script>|<[^>]+>", " ", RegexOptions.Singleline), @"\s+", " "));
+
+    // the last field with that id: the page's own forms come after the login box
+    public string Field(string id) => Regex.Matches(Page, "name=\"([^\"]*\\$" + Regex.Escape(id) + ")\"").Last().Groups[1].Value;
+
+    // posts the form with its hidden and filled fields, as a browser does; fields are (id or name, value) pairs
+    public string Post(string url, params string[] fields)
+    {
+        var form = Regex.Matches(Page, "<input[^>]*>").Select(m => m.Value)
+            .Where(i => !Regex.IsMatch(i, "type=\"(submit|image)\"") && (!i.Contains("type=\"radio\"") || i.Contains("checked")))
+            .Select(i => (Attr(i, "name"), Attr(i, "value")))
+            .Concat(Regex.Matches(Page, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</textarea>", RegexOptions.Singleline)
+                .Select(m => (m.Groups[1].Value, WebUtility.HtmlDecode(m.Groups[2].Value))))
+            .Where(f => f.Item1 != "").ToDictionary(f => f.Item1, f => f.Item2);
+        for (int i = 0; i < fields.Length; i += 2)
+            form[form.ContainsKey(fields[i]) || fields[i].Contains('$') ? fields[i] : Field(fields[i])] = fields[i + 1];
+        url ??= WebUtility.HtmlDecode(Regex.Match(Page, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
+        return Send(new Uri(new Uri(http.BaseAddress, Url), url).PathAndQuery, new FormUrlEncodedContent(form));
+    }
+
+    static string Attr(string tag, string name) => WebUtility.HtmlDecode(Regex.Match(tag, name + "=\"([^\"]*)\"").Groups[1].Value);
+
+    // presses a submit button by its text
+    public string Press(string label, params string[] fields) =>
+        Post(null, fields.Concat(new[] { Regex.Match(Page, "type=\"submit\" name=\"([^\"]*)\" value=\"" + label + "\"").Groups[1].Value, label }).ToArray());
+
+    // clicks a link (LinkButton, also with PostBackUrl) by its text
+    public string Click(string text)
+    {
+        var href = Attr(Regex.Match(Page, "<a [^>]*>" + Regex.Escape(text) + "</a>").Value, "href");
+        var args = Regex.Matches(href, "([\"'])(.*?)\\1").Select(m => m.Groups[2].Value).ToArray();
+        return Post(args.Length > 2 && args[2] != "" ? args[2] : null, "__EVENTTARGET", args[0]);
+    }
+
+    public string Register(string nick, string birth)
+    {
+        Get("Default.aspx?page=1");
+        return Press("Registrovať", "UserName", nick, "Password", "heslo", "FirstName", "Ján", "LastName", "Novák",
+            "Email", nick + "@portal.sk", "Country", "Slovensko", "City", "Nitra", "Birth", birth);
+    }
+
+    public string Login(string nick, string password)
+    {
+        Get("Default.aspx");
+        return Press("Prihlásiť", "Login1$UserName", nick, "Login1$Password", password);
+    }
+}
