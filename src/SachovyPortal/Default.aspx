@@ -56,7 +56,7 @@
             <tr><td>Komu:</td><td><asp:TextBox ID="UidTo" runat="server" /></td></tr>
             <tr><td>Predmet:</td><td><asp:TextBox ID="subject" runat="server" /></td></tr>
             <tr><td>Správa:</td><td><asp:TextBox ID="message" runat="server" TextMode="MultiLine" Rows="6" Columns="50" /></td></tr>
-            <tr><td></td><td><asp:Button ID="msgformbutton" runat="server" Text="Odoslať" /></td></tr>
+            <tr><td></td><td><asp:Button ID="msgformbutton" runat="server" Text="Odoslať" OnClick="msgformbutton_Click" /></td></tr>
         </table>
     </asp:Panel>
 
@@ -80,19 +80,19 @@
     <asp:Panel ID="playerDetails" runat="server">
         <asp:Table ID="playerDetailsTable" runat="server" />
         <asp:LinkButton ID="msgSendURL" runat="server">Poslať správu</asp:LinkButton>
-        <asp:Button ID="challengePlayer" runat="server" Text="Vyzvať na partiu" />
+        <asp:Button ID="challengePlayer" runat="server" Text="Vyzvať na partiu" OnClick="challengePlayer_Click" />
     </asp:Panel>
 
     <asp:Panel ID="ChallengesListPanel" runat="server">
         <asp:Table ID="Challenges" runat="server" />
-        <asp:Button ID="ChallengeAnyone" runat="server" Text="Vyzvať hráča" />
+        <asp:Button ID="ChallengeAnyone" runat="server" Text="Vyzvať hráča" OnClick="ChallengeAnyone_Click" />
     </asp:Panel>
 
     <asp:Panel ID="ChallengerFormPanel" runat="server">
         <table>
             <tr><td>Vyzvaný hráč:</td><td><asp:TextBox ID="Challengedplayer" runat="server" /></td></tr>
             <tr><td>Správa:</td><td><asp:TextBox ID="ChallengeMessage" runat="server" TextMode="MultiLine" Rows="4" Columns="50" /></td></tr>
-            <tr><td></td><td><asp:Button ID="SendChallenge" runat="server" Text="Odoslať výzvu" /></td></tr>
+            <tr><td></td><td><asp:Button ID="SendChallenge" runat="server" Text="Odoslať výzvu" OnClick="SendChallenge_Click" /></td></tr>
         </table>
     </asp:Panel>
 

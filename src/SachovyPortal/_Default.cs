@@ -811,6 +811,32 @@ namespace SachovyPortal
                 oznam("Registrácia sa nepodarila: prezývka je obsadená alebo dátum narodenia nie je správny.");
         }
 
+        protected void msgformbutton_Click(object sender, System.EventArgs e)
+        {
+            if (sendMessage(UidTo.Text, subject.Text, message.Text))
+                oznam("Správa bola odoslaná.");
+            else
+                oznam("Správu sa nepodarilo odoslať: hráč " + Server.HtmlEncode(UidTo.Text) + " neexistuje.");
+        }
+
+        protected void challengePlayer_Click(object sender, System.EventArgs e)
+        {
+            vyzvatHraca();
+        }
+
+        protected void ChallengeAnyone_Click(object sender, System.EventArgs e)
+        {
+            vyzvat(-1);
+        }
+
+        protected void SendChallenge_Click(object sender, System.EventArgs e)
+        {
+            if (sendChallenge(Challengedplayer.Text, ChallengeMessage.Text))
+                oznam("Výzva bola odoslaná.");
+            else
+                oznam("Výzvu sa nepodarilo odoslať: hráč " + Server.HtmlEncode(Challengedplayer.Text) + " neexistuje.");
+        }
+
         private string pole(string id)
         {
             return ((System.Web.UI.WebControls.TextBox)step1.ContentTemplateContainer.FindControl(id)).Text;

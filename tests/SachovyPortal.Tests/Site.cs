@@ -46,14 +46,16 @@ public class Site : IDisposable
             { RedirectStandardOutput = true }).StandardOutput.ReadToEnd().Trim();
 
     // registers a new user and returns a browser logged in as that user
-    public Browser User(string nick = null)
+    public Browser User(params string[] more)
     {
-        nick ??= "hrac" + Interlocked.Increment(ref users) + Guid.NewGuid().ToString("N")[..6];
+        string nick = "hrac" + Interlocked.Increment(ref users) + Guid.NewGuid().ToString("N")[..6];
         var b = new Browser { Nick = nick };
-        Assert.Contains("Registrácia prebehla úspešne", b.Register(nick, "1990-05-01"));
+        Assert.Contains("Registrácia prebehla úspešne", b.Register(nick, "1990-05-01", more));
         Assert.Contains("Prihlásený: " + nick, b.Login(nick, "heslo"));
         return b;
     }
+
+    public string Uid(Browser b) => Sql("select Uid from Users where Nick = '" + b.Nick + "'");
 
     public void Dispose()
     {
@@ -85,7 +87,7 @@ public class Browser
     public string Text => WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(Page, "<script.*?</script>|<[^>]+>", " ", RegexOptions.Singleline), @"\s+", " "));
 
     // the last field with that id: the page's own forms come after the login box
-    public string Field(string id) => Regex.Matches(Page, "name=\"([^\"]*\\$" + Regex.Escape(id) + ")\"").Last().Groups[1].Value;
+    public string Field(string id) => Regex.Matches(Page, "name=\"((?:[^\"]*\\$)?" + Regex.Escape(id) + ")\"").Last().Groups[1].Value;
 
     // posts the form with its hidden and filled fields, as a browser does; fields are (id or name, value) pairs
     public string Post(string url, params string[] fields)
@@ -116,11 +118,11 @@ public class Browser
         return Post(args.Length > 2 && args[2] != "" ? args[2] : null, "__EVENTTARGET", args[0]);
     }
 
-    public string Register(string nick, string birth)
+    public string Register(string nick, string birth, params string[] more)
     {
         Get("Default.aspx?page=1");
-        return Press("Registrovať", "UserName", nick, "Password", "heslo", "FirstName", "Ján", "LastName", "Novák",
-            "Email", nick + "@portal.sk", "Country", "Slovensko", "City", "Nitra", "Birth", birth);
+        return Press("Registrovať", new[] { "UserName", nick, "Password", "heslo", "FirstName", "Ján", "LastName", "Novák",
+            "Email", nick + "@portal.sk", "Country", "Slovensko", "City", "Nitra", "Birth", birth }.Concat(more).ToArray());
     }
 
     public string Login(string nick, string password)
