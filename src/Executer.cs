@@ -223,7 +223,7 @@ public class Executer
                     clickedCellX == 0 && clickedCellY == 2 &&
                     selX == 0 && selY == 4)
                 {
-                    g1.state[selX][selY] = "BR";
+                    g1.state[0][3] = "BR";
                     g1.state[0][0] = "  ";
                 }
 
@@ -231,7 +231,7 @@ public class Executer
                     clickedCellX == 0 && clickedCellY == 6 &&
                     selX == 0 && selY == 4)
                 {
-                    g1.state[selX][selY] = "BR";
+                    g1.state[0][5] = "BR";
                     g1.state[0][7] = "  ";
                 }
 
@@ -239,7 +239,7 @@ public class Executer
                     clickedCellX == 7 && clickedCellY == 2 &&
                     selX == 7 && selY == 4)
                 {
-                    g1.state[selX][selY] = "WR";
+                    g1.state[7][3] = "WR";
                     g1.state[7][0] = "  ";
                 }
 
@@ -247,7 +247,7 @@ public class Executer
                     clickedCellX == 7 && clickedCellY == 6 &&
                     selX == 7 && selY == 4)
                 {
-                    g1.state[selX][selY] = "WR";
+                    g1.state[7][5] = "WR";
                     g1.state[7][7] = "  ";
                 }
 

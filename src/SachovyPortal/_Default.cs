@@ -1284,12 +1284,12 @@ namespace SachovyPortal
                 System.Web.UI.WebControls.LinkButton newCell3x = new System.Web.UI.WebControls.LinkButton();
                 newCell.Text = User.Identity.Name + " (";
                 // user = whiteplayer
-                if (User.Identity.Name.Equals(WhiteID.Trim()))
+                if (User.Identity.Name.ToLowerInvariant().Equals(WhiteID.Trim()))
                 {
                     newCell.Text += "Biely)";
                     newCell1.Text = BlackID + " (Čierny)";
                 }
-                if (User.Identity.Name.Equals(BlackID.Trim()))
+                if (User.Identity.Name.ToLowerInvariant().Equals(BlackID.Trim()))
                 {
                     newCell.Text += "Čierny)";
                     newCell1.Text = WhiteID + " (Biely)";
@@ -1311,8 +1311,8 @@ namespace SachovyPortal
                 }
                 myReader.Close();
                 newCell2.Text = (turnCount + 1) + ". ťah ";
-                if(((turnCount%2 == 1)&&(User.Identity.Name.Equals(BlackID.Trim()))) ||
-                    ((turnCount%2 == 0)&&(User.Identity.Name.Equals(WhiteID.Trim()))))
+                if(((turnCount%2 == 1)&&(User.Identity.Name.ToLowerInvariant().Equals(BlackID.Trim()))) ||
+                    ((turnCount%2 == 0)&&(User.Identity.Name.ToLowerInvariant().Equals(WhiteID.Trim()))))
                 {
                     newCell2.Text += "(môj ťah)";
                     newTablerow.Font.Bold = true;
@@ -1364,12 +1364,12 @@ namespace SachovyPortal
                 System.Web.UI.WebControls.LinkButton newCell3x = new System.Web.UI.WebControls.LinkButton();
                 newCell.Text = User.Identity.Name + " (";
                 // user = whiteplayer
-                if (User.Identity.Name.Equals(WhiteID.Trim()))
+                if (User.Identity.Name.ToLowerInvariant().Equals(WhiteID.Trim()))
                 {
                     newCell.Text += "Biely)";
                     newCell1.Text = BlackID + " (Čierny)";
                 }
-                if (User.Identity.Name.Equals(BlackID.Trim()))
+                if (User.Identity.Name.ToLowerInvariant().Equals(BlackID.Trim()))
                 {
                     newCell.Text += "Čierny)";
                     newCell1.Text = WhiteID + " (Biely)";
@@ -1386,13 +1386,13 @@ namespace SachovyPortal
                     // remiza
                     newCell2.Text = "Ukončené remízou";
                 }
-                if (((d.Result == 3) && User.Identity.Name.Equals(WhiteID.Trim())) ||
-                    ((d.Result == 4) && User.Identity.Name.Equals(BlackID.Trim())))
+                if (((d.Result == 3) && User.Identity.Name.ToLowerInvariant().Equals(WhiteID.Trim())) ||
+                    ((d.Result == 4) && User.Identity.Name.ToLowerInvariant().Equals(BlackID.Trim())))
                 {
                     newCell2.Text = "Moje víťazstvo";
                 }
-                if (((d.Result == 4) && User.Identity.Name.Equals(WhiteID.Trim())) ||
-                    ((d.Result == 3) && User.Identity.Name.Equals(BlackID.Trim())))
+                if (((d.Result == 4) && User.Identity.Name.ToLowerInvariant().Equals(WhiteID.Trim())) ||
+                    ((d.Result == 3) && User.Identity.Name.ToLowerInvariant().Equals(BlackID.Trim())))
                 {
                     newCell2.Text = "Moja prehra";
                 }

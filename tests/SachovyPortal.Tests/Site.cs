@@ -57,6 +57,23 @@ public class Site : IDisposable
 
     public string Uid(Browser b) => Sql("select Uid from Users where Nick = '" + b.Nick + "'");
 
+    // writes a game in a position: eight rows from black's back rank, upper case white, lower case black, '.' empty
+    public string Game(Browser white, Browser black, string rows, bool blackToMove = false)
+    {
+        string state = string.Concat(rows.Replace(" ", "").Select(c => c == '.' ? "  " : (char.IsUpper(c) ? "W" : "B") + char.ToUpper(c)));
+        string gid = Sql($"insert into Games (WhiteID, BlackID, Result, StateFlag, TurnsWODeath, WhiteKingMoved, BlackKingMoved, State) values ({Uid(white)}, {Uid(black)}, {(blackToMove ? 1 : 0)}, 0, 0, 0, 0, '{state}'); select last_insert_rowid()");
+        if (blackToMove) Sql($"insert into Turns (Gid, Number) values ({gid}, 1)");
+        return gid;
+    }
+
+    // the board of a game in the notation of Game()
+    public string Board(string gid)
+    {
+        string s = Sql("select replace(State, ' ', '.') from Games where Gid = " + gid);
+        return string.Join(" ", Enumerable.Range(0, 8).Select(x => string.Concat(Enumerable.Range(0, 8).Select(y =>
+            s[16 * x + 2 * y] == 'B' ? char.ToLower(s[16 * x + 2 * y + 1]) : s[16 * x + 2 * y + 1]))));
+    }
+
     public void Dispose()
     {
         server.Kill(true);
@@ -86,8 +103,8 @@ public class Browser
 
     public string Text => WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(Page, "<script.*?</script>|<[^>]+>", " ", RegexOptions.Singleline), @"\s+", " "));
 
-    // the last field with that id: the page's own forms come after the login box
-    public string Field(string id) => Regex.Matches(Page, "name=\"((?:[^\"]*\\$)?" + Regex.Escape(id) + ")\"").Last().Groups[1].Value;
+    // the last field with that id (the page's own forms come after the login box), else the name as given
+    public string Field(string id) => Regex.Matches(Page, "name=\"((?:[^\"]*\\$)?" + Regex.Escape(id) + ")\"").LastOrDefault()?.Groups[1].Value ?? id;
 
     // posts the form with its hidden and filled fields, as a browser does; fields are (id or name, value) pairs
     public string Post(string url, params string[] fields)
@@ -99,7 +116,7 @@ public class Browser
                 .Select(m => (m.Groups[1].Value, WebUtility.HtmlDecode(m.Groups[2].Value))))
             .Where(f => f.Item1 != "").ToDictionary(f => f.Item1, f => f.Item2);
         for (int i = 0; i < fields.Length; i += 2)
-            form[form.ContainsKey(fields[i]) || fields[i].Contains('$') ? fields[i] : Field(fields[i])] = fields[i + 1];
+            form[form.ContainsKey(fields[i]) ? fields[i] : Field(fields[i])] = fields[i + 1];
         url ??= WebUtility.HtmlDecode(Regex.Match(Page, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
         return Send(new Uri(new Uri(http.BaseAddress, Url), url).PathAndQuery, new FormUrlEncodedContent(form));
     }
@@ -111,12 +128,24 @@ public class Browser
         Post(null, fields.Concat(new[] { Regex.Match(Page, "type=\"submit\" name=\"([^\"]*)\" value=\"" + label + "\"").Groups[1].Value, label }).ToArray());
 
     // clicks a link (LinkButton, also with PostBackUrl) by its text
-    public string Click(string text)
+    public string Click(string text) => PostBack(Attr(Regex.Match(Page, "<a [^>]*>" + Regex.Escape(text) + "</a>").Value, "href"));
+
+    // clicks square (x, y) of the board
+    public string Square(int x, int y)
     {
-        var href = Attr(Regex.Match(Page, "<a [^>]*>" + Regex.Escape(text) + "</a>").Value, "href");
-        var args = Regex.Matches(href, "([\"'])(.*?)\\1").Select(m => m.Groups[2].Value).ToArray();
-        return Post(args.Length > 2 && args[2] != "" ? args[2] : null, "__EVENTTARGET", args[0]);
+        string name = $"p{x}p{y}b", input = Regex.Match(Page, "<input[^>]*name=\"" + name + "\"[^>]*>").Value;
+        Assert.DoesNotContain("disabled", input);
+        return PostBack(Attr(input, "onclick"), name + ".x", "9", name + ".y", "9");
     }
+
+    // the script of __doPostBack(target, argument) or WebForm_DoPostback(target, argument, url, ...)
+    string PostBack(string script, params string[] fields)
+    {
+        var args = Regex.Matches(script, "([\"'])(.*?)\\1").Select(m => m.Groups[2].Value).ToArray();
+        return Post(args.Length > 2 && args[2] != "" ? args[2] : null, fields.Concat(new[] { "__EVENTTARGET", args[0] }).ToArray());
+    }
+
+    public string Yellow => string.Join(" ", Regex.Matches(Page, "name=\"p(\\d)p(\\d)b\"[^>]*src=\"images/[a-z]+-yellow").Select(m => m.Groups[1].Value + m.Groups[2].Value));
 
     public string Register(string nick, string birth, params string[] more)
     {
