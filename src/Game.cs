@@ -154,16 +154,16 @@ public class Game
     // Je kral danej farby napadnuty?
     public bool checkCheck(char colour)
     {
+        string kral = colour + "G";
+        int kx = -1, ky = -1;
         for (int x = 0; x < 8; x++)
             for (int y = 0; y < 8; y++)
-                if (state[x][y][0] != ' ' && state[x][y][0] != colour)
-                {
-                    string[,] range = getRange(state[x][y][0], state[x][y][1], x, y);
-                    for (int i = 0; i < 8; i++)
-                        for (int j = 0; j < 8; j++)
-                            if (state[i][j] == colour + "G" && range[i, j] != "0")
-                                return true;
-                }
+                if (state[x][y] == kral) { kx = x; ky = y; }
+        if (kx < 0) return false;
+        for (int x = 0; x < 8; x++)
+            for (int y = 0; y < 8; y++)
+                if (state[x][y][0] != ' ' && state[x][y][0] != colour && getRange(state[x][y][0], state[x][y][1], x, y)[kx, ky] != "0")
+                    return true;
         return false;
     }
 
