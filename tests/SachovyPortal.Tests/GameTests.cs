@@ -5,10 +5,10 @@ public class GameTests(Site site)
 {
     const string Start = "rkbqgbkr pppppppp ........ ........ ........ ........ PPPPPPPP RKBQGBKR";
 
-    (Browser, Browser, string) Play(string rows, bool blackToMove = false)
+    (Browser, Browser, string) Play(string rows)
     {
         var (white, black) = (site.User(), site.User());
-        string gid = site.Game(white, black, rows, blackToMove);
+        string gid = site.Game(white, black, rows);
         white.Get("Default.aspx?page=10&gid=" + gid);
         black.Get("Default.aspx?page=10&gid=" + gid);
         return (white, black, gid);

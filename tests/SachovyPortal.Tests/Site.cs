@@ -57,12 +57,11 @@ public class Site : IDisposable
 
     public string Uid(Browser b) => Sql("select Uid from Users where Nick = '" + b.Nick + "'");
 
-    // writes a game in a position: eight rows from black's back rank, upper case white, lower case black, '.' empty
-    public string Game(Browser white, Browser black, string rows, bool blackToMove = false)
+    // writes a game in a position, white to move: eight rows from black's back rank, upper case white, lower case black, '.' empty
+    public string Game(Browser white, Browser black, string rows)
     {
         string state = string.Concat(rows.Replace(" ", "").Select(c => c == '.' ? "  " : (char.IsUpper(c) ? "W" : "B") + char.ToUpper(c)));
-        string gid = Sql($"insert into Games (WhiteID, BlackID, Result, StateFlag, TurnsWODeath, WhiteKingMoved, BlackKingMoved, State) values ({Uid(white)}, {Uid(black)}, {(blackToMove ? 1 : 0)}, 0, 0, 0, 0, '{state}'); select last_insert_rowid()");
-        if (blackToMove) Sql($"insert into Turns (Gid, Number) values ({gid}, 1)");
+        string gid = Sql($"insert into Games (WhiteID, BlackID, Result, StateFlag, TurnsWODeath, WhiteKingMoved, BlackKingMoved, State) values ({Uid(white)}, {Uid(black)}, 0, 0, 0, 0, 0, '{state}'); select last_insert_rowid()");
         return gid;
     }
 
