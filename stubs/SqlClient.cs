@@ -2,9 +2,12 @@
 // handing on to Mono.Data.Sqlite on the file that AttachDBFilename names (|DataDirectory| is the
 // site's App_Data). When that file does not exist yet, it is made from the schema beside it
 // (same name, .sql). Kept from SQL Server: whole numbers come back as Int32, names in reader["..."]
-// ignore case, datetime columns come back as DateTime and sort as dates (collation DATUM).
+// ignore case, datetime columns come back as DateTime and sort as dates (collation DATUM), text comes
+// back whole, zero characters included (Mono.Data.Sqlite itself reads it only up to the first one).
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using Mono.Data.Sqlite;
 
 namespace System.Data.SqlClient
@@ -97,6 +100,7 @@ namespace System.Data.SqlClient
                     {
                         object value = r.IsDBNull(i) ? DBNull.Value
                             : r.GetFieldType(i) == typeof(DateTime) ? DateTime.Parse(r.GetString(i))
+                            : r.GetFieldType(i) == typeof(string) ? Text(r, i)
                             : r.GetValue(i);
                         row[r.GetName(i)] = value is long ? (int)(long)value : value;
                     }
@@ -104,6 +108,22 @@ namespace System.Data.SqlClient
                 }
             }
             return result;
+        }
+
+        private const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+        [DllImport("sqlite3")] private static extern IntPtr sqlite3_column_text(IntPtr statement, int column);
+        [DllImport("sqlite3")] private static extern int sqlite3_column_bytes(IntPtr statement, int column);
+
+        // the text of the column with its length as SQLite keeps it, from the reader's current statement
+        private static string Text(SqliteDataReader r, int column)
+        {
+            object statement = typeof(SqliteDataReader).GetField("_activeStatement", Hidden).GetValue(r);
+            object handle = statement.GetType().GetField("_sqlite_stmt", Hidden).GetValue(statement);
+            IntPtr native = (IntPtr)typeof(CriticalHandle).GetField("handle", Hidden).GetValue(handle);
+            IntPtr text = sqlite3_column_text(native, column);
+            byte[] bytes = new byte[sqlite3_column_bytes(native, column)];
+            Marshal.Copy(text, bytes, 0, bytes.Length);
+            return System.Text.Encoding.UTF8.GetString(bytes);
         }
     }
 

@@ -701,7 +701,7 @@ namespace SachovyPortal
             {
                 string checkP = ((string)(myReader["password"])).Trim();
                 myReader.Close();
-                if (checkP.Equals(s))
+                if (checkP.Equals(s.Trim()))
                 {
                     return true;
                 }

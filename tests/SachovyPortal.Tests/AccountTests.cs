@@ -17,6 +17,12 @@ public class AccountTests(Site site)
         b.Get("Default.aspx?page=2");
         Assert.Contains(">zuzana</a>", b.Page);
         Assert.Contains("Nikto nie je prihlásený", b.Click("Odhlásiť"));
+        foreach (string password in new[] { "heslo12", "heslo26" }) // MD5 with a zero byte inside, with a tab at its end
+        {
+            var other = new Browser();
+            Assert.Contains("Registrácia prebehla úspešne", other.Register("Zuzana" + password, "1985-03-02", "Password", password));
+            Assert.Contains("Prihlásený: Zuzana" + password, other.Login("Zuzana" + password, password));
+        }
     }
 
     [Fact]
