@@ -98,7 +98,8 @@ public class Game
     }
 
     // Policka, kam moze figurka z (x, y) tahat; "0" tam, kam nemoze. Ci tah nenecha vlastneho krala v sachu, sa tu nezistuje.
-    public string[,] getRange(char colour, char piece, int x, int y)
+    // rosada: ci sa ma ponuknut aj rosada (pri hladani sachu nie: rosadou kral nic nenapadne).
+    public string[,] getRange(char colour, char piece, int x, int y, bool rosada = true)
     {
         string[,] range = new string[8, 8];
         for (int i = 0; i < 8; i++)
@@ -127,16 +128,27 @@ public class Game
         {
             dosah(range, colour, x, y, rovno, false);
             dosah(range, colour, x, y, sikmo, false);
-            // rosada: kral sa este nepohol a policka medzi nim a vezou su prazdne
-            if ((colour == 'W' ? WhiteKingMoved : BlackKingMoved) == 0 && y == 4)
+            // rosada: kral sa este nepohol, nie je v sachu, policka medzi nim a vezou su prazdne a policko, cez ktore prejde, nie je napadnute
+            if (rosada && (colour == 'W' ? WhiteKingMoved : BlackKingMoved) == 0 && y == 4 && !checkCheck(colour))
             {
-                if (state[x][0] == colour + "R" && state[x][1] == "  " && state[x][2] == "  " && state[x][3] == "  ")
+                if (state[x][0] == colour + "R" && state[x][1] == "  " && state[x][2] == "  " && state[x][3] == "  " && !prechodSach(colour, x, 3))
                     range[x, 2] = "1";
-                if (state[x][7] == colour + "R" && state[x][5] == "  " && state[x][6] == "  ")
+                if (state[x][7] == colour + "R" && state[x][5] == "  " && state[x][6] == "  " && !prechodSach(colour, x, 5))
                     range[x, 6] = "1";
             }
         }
         return range;
+    }
+
+    // Bol by kral z (x, 4) v sachu na prazdnom policku (x, j)?
+    private bool prechodSach(char colour, int x, int j)
+    {
+        state[x][j] = state[x][4];
+        state[x][4] = "  ";
+        bool sach = checkCheck(colour);
+        state[x][4] = state[x][j];
+        state[x][j] = "  ";
+        return sach;
     }
 
     private void dosah(string[,] range, char colour, int x, int y, int[,] smery, bool dalej)
@@ -162,7 +174,7 @@ public class Game
         if (kx < 0) return false;
         for (int x = 0; x < 8; x++)
             for (int y = 0; y < 8; y++)
-                if (state[x][y][0] != ' ' && state[x][y][0] != colour && getRange(state[x][y][0], state[x][y][1], x, y)[kx, ky] != "0")
+                if (state[x][y][0] != ' ' && state[x][y][0] != colour && getRange(state[x][y][0], state[x][y][1], x, y, false)[kx, ky] != "0")
                     return true;
         return false;
     }

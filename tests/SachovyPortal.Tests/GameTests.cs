@@ -114,6 +114,16 @@ public class GameTests(Site site)
         site.Sql("update Games set WhiteKingMoved = 1 where Gid = " + gid);
         white.Square(7, 4);
         Assert.Equal("63 64 65 73 75", white.Yellow);
+
+        // in check from the rook on e3; across f1, which the bishop on c4 covers
+        foreach (string refused in new[] { "r...g... ........ ........ ........ ........ ....r... ........ ....G..R", "r...g... ........ ........ ........ ..b..... ........ ........ ....G..R" })
+        {
+            (white, _, gid) = Play(refused);
+            white.Square(7, 4);
+            Assert.Equal("63 64 65 73 75", white.Yellow);
+            white.Square(7, 6);
+            Assert.Equal(refused, site.Board(gid));
+        }
     }
 
     [Fact]
