@@ -111,15 +111,16 @@ namespace System.Data.SqlClient
         }
 
         private const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+        private static readonly FieldInfo activeStatement = typeof(SqliteDataReader).GetField("_activeStatement", Hidden);
+        private static readonly FieldInfo statementHandle = activeStatement.FieldType.GetField("_sqlite_stmt", Hidden);
+        private static readonly FieldInfo nativeHandle = typeof(CriticalHandle).GetField("handle", Hidden);
         [DllImport("sqlite3")] private static extern IntPtr sqlite3_column_text(IntPtr statement, int column);
         [DllImport("sqlite3")] private static extern int sqlite3_column_bytes(IntPtr statement, int column);
 
         // the text of the column with its length as SQLite keeps it, from the reader's current statement
         private static string Text(SqliteDataReader r, int column)
         {
-            object statement = typeof(SqliteDataReader).GetField("_activeStatement", Hidden).GetValue(r);
-            object handle = statement.GetType().GetField("_sqlite_stmt", Hidden).GetValue(statement);
-            IntPtr native = (IntPtr)typeof(CriticalHandle).GetField("handle", Hidden).GetValue(handle);
+            IntPtr native = (IntPtr)nativeHandle.GetValue(statementHandle.GetValue(activeStatement.GetValue(r)));
             IntPtr text = sqlite3_column_text(native, column);
             byte[] bytes = new byte[sqlite3_column_bytes(native, column)];
             Marshal.Copy(text, bytes, 0, bytes.Length);
