@@ -36,7 +36,7 @@ public class Site : IDisposable
         for (int i = 0; ; i++)
         {
             try { if (new Browser().Get("Default.aspx").Contains("Nikto nie je prihlásený")) return; }
-            catch (HttpRequestException) when (i < 180) { }
+            catch (Exception e) when (i < 180 && (e is HttpRequestException || e.Message.Contains("502 Bad Gateway"))) { }
             Thread.Sleep(1000);
         }
     }
