@@ -94,13 +94,13 @@ public class Executer
         d.GameHeader.Rows.Clear();
         TableRow RowU = new TableRow();
         TableCell CellU = new TableCell();
-        CellU.Text = "Biely: " + WUname;
+        CellU.Text = "Biely: " + HttpUtility.HtmlEncode(WUname);
         RowU.Cells.Add(CellU);
         d.GameHeader.Rows.Add(RowU);
 
         TableRow GiveupU = new TableRow();
         TableCell GiveupC = new TableCell();
-        GiveupC.Text = "Čierny: " + BUname;
+        GiveupC.Text = "Čierny: " + HttpUtility.HtmlEncode(BUname);
         GiveupU.Cells.Add(GiveupC);
         d.GameHeader.Rows.Add(GiveupU);
 
@@ -129,14 +129,14 @@ public class Executer
             selFlag = 0;
             if (n % 2 == 1) 
             {
-                turn_indic.Text += ", na ťahu je " + WUname;
+                turn_indic.Text += ", na ťahu je " + HttpUtility.HtmlEncode(WUname);
              
                 if (WUname.Equals(d.User.Identity.Name.ToLowerInvariant()))
                 { selFlag = 1; myPlayerID = g.WhiteID; otherPlayerID = g.BlackID; }
             }
             else 
             {
-                turn_indic.Text += ", na ťahu je " + BUname;
+                turn_indic.Text += ", na ťahu je " + HttpUtility.HtmlEncode(BUname);
                 if (BUname.Equals(d.User.Identity.Name.ToLowerInvariant()))
                 { selFlag = 1; myPlayerID = g.BlackID; otherPlayerID = g.WhiteID; }
             }
@@ -164,7 +164,7 @@ public class Executer
 
         for (int tmpi = 0; tmpi < 8; tmpi++) for (int tmpj = 0; tmpj < 8; tmpj++) fld[tmpi,tmpj] = "0";
 
-        if (selFlag == 1 && selectedCell >= 0)
+        if (selFlag == 1 && selectedCell >= 0 && g.state[selectedCell / 8][selectedCell % 8][0] == (g.Result == 0 ? 'W' : 'B'))
         {
             selX = selectedCell / 8;
             selY = selectedCell % 8;
@@ -294,7 +294,7 @@ public class Executer
                 myConnection.Open();
                 
                 string msgt = "insert into Turns (Gid, Number, Chessman, Taken, Sx, Sy, Cx, Cy, TimeOfTurn) values ('"+gameId+"','"+n+"','";
-                msgt+=tChessman+"','"+tTakenChessman+"','"+selX+"','"+selY+"','"+clickedCellX+"','"+clickedCellY+"','"+DateTime.Now+"')";                
+                msgt+=tChessman+"','"+tTakenChessman+"','"+selX+"','"+selY+"','"+clickedCellX+"','"+clickedCellY+"','"+DateTime.Now.ToString("s")+"')";                
                 SqlCommand msg = new SqlCommand(msgt, myConnection);
                 msg.ExecuteNonQuery();
 
@@ -548,7 +548,7 @@ public class Executer
             msg.Height = 80;
 
             LeftCell.Text = r["Sent"].ToString();
-            RightCell.Text = r["Text"].ToString();
+            RightCell.Text = HttpUtility.HtmlEncode(r["Text"].ToString());
 
             LinkButton toMsgLnk = new LinkButton();
             LinkButton deleteMsgLnk = new LinkButton();
@@ -601,10 +601,10 @@ public class Executer
 
         if (reader.Read())
         {
-            d.MsgSender.Text = "Odosielateľ: " + reader["Nick"].ToString().Trim();
-            d.MsgSubject.Text = "Predmet: " + reader["Subject"].ToString().Trim();
+            d.MsgSender.Text = "Odosielateľ: " + HttpUtility.HtmlEncode(reader["Nick"].ToString().Trim());
+            d.MsgSubject.Text = "Predmet: " + HttpUtility.HtmlEncode(reader["Subject"].ToString().Trim());
             d.MsgTime.Text = "Čas prijatia: " + reader["TimeSent"].ToString();
-            d.MsgContent.Text = reader["Message"].ToString();
+            d.MsgContent.Text = HttpUtility.HtmlEncode(reader["Message"].ToString());
 
             d.DeleteMsg.PostBackUrl = "Default.aspx?page=15&Mid=" + int.Parse(reader["MsgId"].ToString());
             d.ReplyMsg.PostBackUrl = "Default.aspx?page=5&target=" + int.Parse(reader["Uid"].ToString());
@@ -701,13 +701,13 @@ public class Executer
             us = reader1["Nick"].ToString();
 
             reader1.Close();
-            aCell.Text = us.Trim();
+            aCell.Text = HttpUtility.HtmlEncode(us.Trim());
             aRow.Cells.Add(aCell);
 
             aCell = new TableCell();
 
             LinkButton MsgDisp = new LinkButton();
-            MsgDisp.Text = sbj[i].ToString();
+            MsgDisp.Text = HttpUtility.HtmlEncode(sbj[i].ToString());
             MsgDisp.PostBackUrl = "Default.aspx?page=6&msg=" + MsgId[i];
             aCell.Controls.Add(MsgDisp);
 

@@ -172,7 +172,7 @@ namespace SachovyPortal
             int UId = -1;
             if (User.Identity.IsAuthenticated)
             {
-                loginStatusLabel.Text = "Prihlásený: " + User.Identity.Name;
+                loginStatusLabel.Text = "Prihlásený: " + Server.HtmlEncode(User.Identity.Name);
                 myConnection.Open();
                 string queryString = "select * from Users where Users.Nick = @nick";
                 System.Data.SqlClient.SqlCommand cmd =
@@ -422,6 +422,7 @@ namespace SachovyPortal
             if (myReader.Read() == false)
             {
                 // user not found
+                myConnection.Close();
             }
             else
             {
@@ -435,6 +436,7 @@ namespace SachovyPortal
                 if (myReader.Read() == false)
                 {
                     // user not found
+                    myConnection.Close();
                     return;
                 }
                 string PlayerTwo = myReader["Nick"].ToString().Trim();
@@ -456,8 +458,10 @@ namespace SachovyPortal
                 query = "delete from DrawOffers where OfferingPlayer = '" + toUid + "' and Gid = '" + gameId + "'";
                 cmd =
                     new System.Data.SqlClient.SqlCommand(query, myConnection);
-                cmd.ExecuteNonQuery();
+                int offers = cmd.ExecuteNonQuery();
                 myConnection.Close();
+                if (offers == 0)
+                    return;
 
                 if (resultvalue == 1)
                 {
@@ -467,7 +471,7 @@ namespace SachovyPortal
                     myConnection.Open();
                     query = "insert into Notifications (ToPlayer,Sent,Text,Link) values('";
                     query += toUid + "','";
-                    query += System.DateTime.Now + "','";
+                    query += System.DateTime.Now.ToString("s") + "','";
                     query += "Hráč " + PlayerOne + " prijal vašu ponuku na remízu vo vzájomnom zápase. Zápas sa týmto skončil. Na stránku s detailami hry sa presuniete po kliknutí na linku.','";
                     string id = "Default.aspx?page=10&Gid=";
                     query += id + gameId + "')";
@@ -482,7 +486,7 @@ namespace SachovyPortal
                     myConnection.Open();
                     query = "insert into Notifications (ToPlayer,Sent,Text,Link) values('";
                     query += toUid + "','";
-                    query += System.DateTime.Now + "','";
+                    query += System.DateTime.Now.ToString("s") + "','";
                     query += "Hráč " + PlayerOne + " neakceptoval ponuku na remízu vo vzájomnej hre. Hra pokračuje vašim ťahom. Na stránku s detailami hry sa presuniete po kliknutí na linku.','";
                     string id = "Default.aspx?page=10&Gid=";
                     query += id + gameId + "')";
@@ -515,6 +519,7 @@ namespace SachovyPortal
             if (myReader.Read() == false)
             {
                 // user not found
+                myConnection.Close();
             }
             else
             {
@@ -523,6 +528,7 @@ namespace SachovyPortal
                 // Overenie, ci je prihlaseny user spravny
                 if (!User.Identity.Name.ToLowerInvariant().Equals(PlayerOne))
                 {
+                    myConnection.Close();
                     return;
                 }
                 query = "select * from DrawOffers where Gid = '" + gid + "' and OfferingPlayer = '" + UId + "'";
@@ -532,6 +538,7 @@ namespace SachovyPortal
                 if (myReader.Read() == true)
                 {
                     // Hrac uz predtym dal ponuku na remizu, cize novu znovu nenavrhuj
+                    myConnection.Close();
                     return;
                 }
                 myReader.Close();
@@ -548,7 +555,7 @@ namespace SachovyPortal
                 {
                     query += d.BlackID + "','";
                 }
-                query += System.DateTime.Now + "','";
+                query += System.DateTime.Now.ToString("s") + "','";
                 query += "Hráč " + PlayerOne + " vám vo vzájomnej hre ponúkol remízu. Momentálne sa čaká na vašu odpoveď. Na stránku s detailami hry sa presuniete po kliknutí na linku.','";
                 string id = "Default.aspx?page=10&Gid=";
                 query += id + gid + "')";
@@ -595,7 +602,7 @@ namespace SachovyPortal
             }
             if (answer.Equals("no"))
             {
-                query = "insert into Messages (FromUid, ToUid, Subject, TimeSent, Message, AlreadyRead) values ('" + challengedValue + "','" + challengerValue + "','Odmietnutie výzvy','" + System.DateTime.Now + "','Vaša výzva bola hráčom odmietnutá.','False')";
+                query = "insert into Messages (FromUid, ToUid, Subject, TimeSent, Message, AlreadyRead) values ('" + challengedValue + "','" + challengerValue + "','Odmietnutie výzvy','" + System.DateTime.Now.ToString("s") + "','Vaša výzva bola hráčom odmietnutá.','False')";
                 cmd = new System.Data.SqlClient.SqlCommand(query, myConnection);
                 cmd.ExecuteNonQuery();
                 query = "delete from Challenges where Chid = '" + chid + "'";
@@ -618,7 +625,7 @@ namespace SachovyPortal
                 }
                 PlaceHolder1.Controls.Add(msg);
 
-                query = "insert into Messages (FromUid, ToUid, Subject, TimeSent, Message, AlreadyRead) values ('" + challengedValue + "','" + challengerValue + "','Prijatie výzvy','" + System.DateTime.Now + "','";
+                query = "insert into Messages (FromUid, ToUid, Subject, TimeSent, Message, AlreadyRead) values ('" + challengedValue + "','" + challengerValue + "','Prijatie výzvy','" + System.DateTime.Now.ToString("s") + "','";
                 if (colorvalue == 1)
                 {
                     query += "Vaša výzva bola akceptovaná. Nová partia bola vytvorená a vaša farba bola zvolená biela, takže sa očakáva váš ťah.";
@@ -645,6 +652,7 @@ namespace SachovyPortal
                 myConnection.Close();
                 d.insertToDatabase(myConnection);
             }
+            myConnection.Close();
         }
         private bool verifyMessage(int MsgId, string user)
         {
@@ -701,6 +709,7 @@ namespace SachovyPortal
             {
                 string checkP = ((string)(myReader["password"])).Trim();
                 myReader.Close();
+                myConnection.Close();
                 if (checkP.Equals(s.Trim()))
                 {
                     return true;
@@ -713,6 +722,7 @@ namespace SachovyPortal
             else
             {
                 myReader.Close();
+                myConnection.Close();
                 return false;
             }
         }
@@ -736,6 +746,7 @@ namespace SachovyPortal
             {
                 // v databaze existuje aspon jeden riadok kde sa zhoduju
                 // Toto znamena koliziu uzivatelskych mien
+                myConnection.Close();
                 return false;
             }
             myReader.Close();
@@ -752,6 +763,7 @@ namespace SachovyPortal
             }
             if (!check)
             {
+                myConnection.Close();
                 return false;
             }
             query += _nick.ToLowerInvariant();
@@ -763,13 +775,14 @@ namespace SachovyPortal
             System.Web.UI.WebControls.Label msg;
             try
             {
-                query += result.ToString();
+                query += result.ToString("s");
             }
             catch (Exception ex)
             {
                 msg = new System.Web.UI.WebControls.Label();
                 msg.Text = ex.Message;
                 PlaceHolder1.Controls.Add(msg);
+                myConnection.Close();
                 return false;
             }
             query += "','";
@@ -1015,7 +1028,7 @@ namespace SachovyPortal
             myReader.Close();
             // 2 koniec
             // Uid ziskane, teraz send konstrukcia
-            query = "insert into Challenges (Challenger, Challenged, Message, TimeSent, AlreadyRead) values ('" + challengerUid + "','" + challengedUid + "',@message,'" + System.DateTime.Now + "','False')";
+            query = "insert into Challenges (Challenger, Challenged, Message, TimeSent, AlreadyRead) values ('" + challengerUid + "','" + challengedUid + "',@message,'" + System.DateTime.Now.ToString("s") + "','False')";
             cmd = new System.Data.SqlClient.SqlCommand(query, myConnection);
             cmd.Parameters.AddWithValue("@message", message ?? "");
             cmd.ExecuteNonQuery();
@@ -1041,7 +1054,7 @@ namespace SachovyPortal
                 PlayerList.Rows.Add(tabRow);
                 System.Web.UI.WebControls.TableCell tabCell = new System.Web.UI.WebControls.TableCell();
                 System.Web.UI.WebControls.LinkButton tabLink = new System.Web.UI.WebControls.LinkButton();
-                tabLink.Text = myReader["Nick"].ToString();
+                tabLink.Text = Server.HtmlEncode(myReader["Nick"].ToString());
                 tabLink.PostBackUrl = "Default.aspx?page=7&plr=" + myReader["Uid"].ToString();
                 tabCell.Controls.Add(tabLink);
                 tabRow.Cells.Add(tabCell);
@@ -1193,7 +1206,7 @@ namespace SachovyPortal
             myReader.Close();
             // 2 koniec
             // Uid ziskane, teraz send konstrukcia
-            query = "insert into Messages (FromUid, ToUid, Subject, TimeSent, Message, AlreadyRead) values ('" + fromUid + "','" + toUid + "',@subject,'" + System.DateTime.Now + "',@message,'False')";
+            query = "insert into Messages (FromUid, ToUid, Subject, TimeSent, Message, AlreadyRead) values ('" + fromUid + "','" + toUid + "',@subject,'" + System.DateTime.Now.ToString("s") + "',@message,'False')";
             cmd = new System.Data.SqlClient.SqlCommand(query, myConnection);
             cmd.Parameters.AddWithValue("@subject", predmet ?? "");
             cmd.Parameters.AddWithValue("@message", sprava ?? "");
@@ -1282,17 +1295,17 @@ namespace SachovyPortal
                 System.Web.UI.WebControls.TableCell newCell2 = new System.Web.UI.WebControls.TableCell();
                 System.Web.UI.WebControls.TableCell newCell3 = new System.Web.UI.WebControls.TableCell();
                 System.Web.UI.WebControls.LinkButton newCell3x = new System.Web.UI.WebControls.LinkButton();
-                newCell.Text = User.Identity.Name + " (";
+                newCell.Text = Server.HtmlEncode(User.Identity.Name) + " (";
                 // user = whiteplayer
                 if (User.Identity.Name.ToLowerInvariant().Equals(WhiteID.Trim()))
                 {
                     newCell.Text += "Biely)";
-                    newCell1.Text = BlackID + " (Čierny)";
+                    newCell1.Text = Server.HtmlEncode(BlackID) + " (Čierny)";
                 }
                 if (User.Identity.Name.ToLowerInvariant().Equals(BlackID.Trim()))
                 {
                     newCell.Text += "Čierny)";
-                    newCell1.Text = WhiteID + " (Biely)";
+                    newCell1.Text = Server.HtmlEncode(WhiteID) + " (Biely)";
                 }
                 /* Init cellx */
                 newCell3x.Text = "Detaily";
@@ -1362,17 +1375,17 @@ namespace SachovyPortal
                 System.Web.UI.WebControls.TableCell newCell2 = new System.Web.UI.WebControls.TableCell();
                 System.Web.UI.WebControls.TableCell newCell3 = new System.Web.UI.WebControls.TableCell();
                 System.Web.UI.WebControls.LinkButton newCell3x = new System.Web.UI.WebControls.LinkButton();
-                newCell.Text = User.Identity.Name + " (";
+                newCell.Text = Server.HtmlEncode(User.Identity.Name) + " (";
                 // user = whiteplayer
                 if (User.Identity.Name.ToLowerInvariant().Equals(WhiteID.Trim()))
                 {
                     newCell.Text += "Biely)";
-                    newCell1.Text = BlackID + " (Čierny)";
+                    newCell1.Text = Server.HtmlEncode(BlackID) + " (Čierny)";
                 }
                 if (User.Identity.Name.ToLowerInvariant().Equals(BlackID.Trim()))
                 {
                     newCell.Text += "Čierny)";
-                    newCell1.Text = WhiteID + " (Biely)";
+                    newCell1.Text = Server.HtmlEncode(WhiteID) + " (Biely)";
                 }
                 /* Init cellx */
                 newCell3x.Text = "Detaily";

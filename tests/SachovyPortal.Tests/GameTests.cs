@@ -93,6 +93,7 @@ public class GameTests(Site site)
         white.Square(7, 4);
         Move(white, 7, 4, 5, 4);
         Move(white, 6, 3, 5, 4);
+        white.Get($"Default.aspx?page=10&gid={gid}&ccell=26&scell=33"); // black's bishop, on white's move
         Assert.Equal(pinned, site.Board(gid));
         Assert.Contains("Ťah číslo 1, na ťahu je " + white.Nick, white.Text);
         Assert.Equal("0", site.Sql("select count(*) from Turns where Gid = " + gid));
@@ -133,12 +134,14 @@ public class GameTests(Site site)
         var (white, black, gid) = Play(backRank);
         Move(white, 7, 0, 0, 0);
         Assert.Contains("na ťahu je " + black.Nick + ", má šach.", black.Get(black.Url));
-        Assert.Contains("a dal vám šach", black.Get("Default.aspx"));
+        black.Get("Default.aspx");
+        Assert.Contains("a dal vám šach", black.Text);
 
         (white, black, gid) = Play(backRank.Replace('b', '.'));
         Move(white, 7, 0, 0, 0);
         Assert.Contains("Hra bola ukončená víťazstvom bieleho hráča.", white.Text);
-        Assert.Contains("a dal vám mat", black.Get("Default.aspx"));
+        black.Get("Default.aspx");
+        Assert.Contains("a dal vám mat", black.Text);
 
         (white, black, gid) = Play(Start);
         foreach (var (player, sx, sy, cx, cy) in new[] { (white, 6, 5, 5, 5), (black, 1, 4, 3, 4), (white, 6, 6, 4, 6), (black, 0, 3, 4, 7) })
@@ -159,7 +162,8 @@ public class GameTests(Site site)
         var (white, black, gid) = Play("g....... ........ ........ .Q...... ........ ........ ........ .......G");
         Move(white, 3, 1, 2, 1);
         Assert.Contains("Hra bola ukončená remízou.", white.Text);
-        Assert.Contains("a dal vám pat", black.Get("Default.aspx"));
+        black.Get("Default.aspx");
+        Assert.Contains("a dal vám pat", black.Text);
         Assert.Equal("2", site.Sql("select Result from Games where Gid = " + gid));
     }
 
@@ -167,16 +171,20 @@ public class GameTests(Site site)
     public void Draw_offer_is_refused_then_accepted()
     {
         var (white, black, gid) = Play(Start);
+        black.Get($"Default.aspx?page=13&gid={gid}&ans=yes"); // no offer yet
+        Assert.Equal("0", site.Sql("select Result from Games where Gid = " + gid));
         Assert.Contains("Ponúkli ste remízu, očakáva sa odpoveď protihráča.", white.Get("Default.aspx?page=11&gid=" + gid));
-        Assert.Contains("Protihráč vám ponúkol remízu.", black.Get(black.Url));
+        Assert.Contains("Protihráč vám ponúkol remízu.", black.Get("Default.aspx?page=10&gid=" + gid));
         black.Click("Odmietnuť");
         Assert.Contains("Ťah číslo 1, na ťahu je " + white.Nick, black.Text);
-        Assert.Contains("neakceptoval ponuku na remízu", white.Get("Default.aspx"));
+        white.Get("Default.aspx");
+        Assert.Contains("neakceptoval ponuku na remízu", white.Text);
         white.Get("Default.aspx?page=11&gid=" + gid);
         black.Get("Default.aspx?page=10&gid=" + gid);
         black.Click("Prijať");
         Assert.Contains("Hra bola ukončená remízou.", black.Text);
-        Assert.Contains("prijal vašu ponuku na remízu", white.Get("Default.aspx"));
+        white.Get("Default.aspx");
+        Assert.Contains("prijal vašu ponuku na remízu", white.Text);
         white.Get("Default.aspx?page=8");
         Assert.Contains("Ukončené remízou", white.Text);
     }
@@ -186,7 +194,8 @@ public class GameTests(Site site)
     {
         var (white, black, gid) = Play(Start);
         Assert.Contains("Hra bola ukončená víťazstvom čierneho hráča.", white.Get("Default.aspx?page=12&gid=" + gid));
-        Assert.Contains($"Hráč {white.Nick} sa vo vzájomnej partii vzal", black.Get("Default.aspx"));
+        black.Get("Default.aspx");
+        Assert.Contains($"Hráč {white.Nick} sa vo vzájomnej partii vzal", black.Text);
         black.Get("Default.aspx?page=8");
         Assert.Contains("Moje víťazstvo", black.Text);
     }

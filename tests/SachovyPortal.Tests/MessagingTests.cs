@@ -56,6 +56,29 @@ public class MessagingTests(Site site)
     }
 
     [Fact]
+    public void Nick_subject_and_message_with_markup_show_as_text()
+    {
+        var amp = new Browser { Nick = "jano&mara" };
+        amp.Register("Jano&Mara", "1985-03-02");
+        Assert.Contains("Prihlásený: Jano&amp;Mara", amp.Login("Jano&Mara", "heslo"));
+        var other = site.User();
+        Assert.Contains(">jano&amp;mara</a>", other.Get("Default.aspx?page=2"));
+        string gid = site.Game(amp, other, "....g... ........ ........ ........ ........ ........ ........ ....G...");
+        Assert.Contains("Jano&amp;Mara (Biely)", amp.Get("Default.aspx?page=8"));
+        Assert.Contains("jano&amp;mara (Biely)", other.Get("Default.aspx?page=8"));
+        Assert.Contains("Biely: jano&amp;mara", amp.Get("Default.aspx?page=12&gid=" + gid));
+        Assert.Contains("jano&amp;mara sa vo", other.Get("Default.aspx"));
+        Assert.Contains("jano&amp;mara (Biely)", other.Get("Default.aspx?page=8"));
+        amp.Get("Default.aspx?page=5");
+        amp.Press("Odoslať", "UidTo", other.Nick, "subject", "Partia & spol", "message", "Ty & ja");
+        Assert.Contains("<td>jano&amp;mara</td>", other.Get("Default.aspx?page=3"));
+        Assert.Contains(">Partia &amp; spol</a>", other.Page);
+        other.Click("Partia & spol");
+        foreach (var shown in new[] { "Odosielateľ: jano&amp;mara", "Predmet: Partia &amp; spol", "Ty &amp; ja" })
+            Assert.Contains(shown, other.Page);
+    }
+
+    [Fact]
     public void Challenges_are_counted_listed_once_as_new_and_declined_with_a_message()
     {
         var challenger = site.User();

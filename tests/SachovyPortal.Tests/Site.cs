@@ -126,8 +126,8 @@ public class Browser
     public string Press(string label, params string[] fields) =>
         Post(null, fields.Concat(new[] { Regex.Match(Page, "type=\"submit\" name=\"([^\"]*)\" value=\"" + label + "\"").Groups[1].Value, label }).ToArray());
 
-    // clicks a link (LinkButton, also with PostBackUrl) by its text
-    public string Click(string text) => PostBack(Attr(Regex.Match(Page, "<a [^>]*>" + Regex.Escape(text) + "</a>").Value, "href"));
+    // clicks a link (LinkButton, also with PostBackUrl) by its text as shown
+    public string Click(string text) => PostBack(Attr(Regex.Matches(Page, "<a [^>]*>(.*?)</a>").First(a => WebUtility.HtmlDecode(a.Groups[1].Value) == text).Value, "href"));
 
     // clicks square (x, y) of the board
     public string Square(int x, int y)
