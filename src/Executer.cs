@@ -92,25 +92,25 @@ public class Executer
 
         d.GamePanel.Visible = true;
         d.GameHeader.Rows.Clear();
-        TableRow RowU = new TableRow();
-        TableCell CellU = new TableCell();
-        CellU.Text = "Biely: " + HttpUtility.HtmlEncode(WUname);
-        RowU.Cells.Add(CellU);
-        d.GameHeader.Rows.Add(RowU);
+        TableRow WhiteRow = new TableRow();
+        TableCell WhiteCell = new TableCell();
+        WhiteCell.Text = "Biely: " + HttpUtility.HtmlEncode(WUname);
+        WhiteRow.Cells.Add(WhiteCell);
+        d.GameHeader.Rows.Add(WhiteRow);
 
-        TableRow GiveupU = new TableRow();
-        TableCell GiveupC = new TableCell();
-        GiveupC.Text = "Čierny: " + HttpUtility.HtmlEncode(BUname);
-        GiveupU.Cells.Add(GiveupC);
-        d.GameHeader.Rows.Add(GiveupU);
+        TableRow BlackRow = new TableRow();
+        TableCell BlackCell = new TableCell();
+        BlackCell.Text = "Čierny: " + HttpUtility.HtmlEncode(BUname);
+        BlackRow.Cells.Add(BlackCell);
+        d.GameHeader.Rows.Add(BlackRow);
 
         int n=1;
 
         if (g.Result < 2)
         {
-            string msg = "select * from Turns where Gid = '" + gameId + "'";
-            SqlCommand morc = new SqlCommand(msg, myConnection);
-            SqlDataReader reader = morc.ExecuteReader();
+            string turnsQuery = "select * from Turns where Gid = '" + gameId + "'";
+            SqlCommand turnsCmd = new SqlCommand(turnsQuery, myConnection);
+            SqlDataReader reader = turnsCmd.ExecuteReader();
             while (reader.Read()){ n++; }
             reader.Close();
         }
@@ -299,19 +299,19 @@ public class Executer
                 msg.ExecuteNonQuery();
 
                 
-                string gain = "Hráč " + d.User.Identity.Name.ToLowerInvariant() + " vykonal vo vašej vzájomnej partií ťah a momentálne sa očakáva na váš. Na stránku s detailami hry sa dostanete kliknutím na linku.";
+                string notificationText = "Hráč " + d.User.Identity.Name.ToLowerInvariant() + " vykonal vo vašej vzájomnej partií ťah a momentálne sa očakáva na váš. Na stránku s detailami hry sa dostanete kliknutím na linku.";
                 if (pendingCheck && !pendingCheckMate)
-                    gain = "Hráč " + d.User.Identity.Name.ToLowerInvariant() + " vykonal vo vašej vzájomnej partií ťah a dal vám šach. Momentálne sa očakáva na váš. Na stránku s detailami hry sa dostanete kliknutím na linku.";
+                    notificationText = "Hráč " + d.User.Identity.Name.ToLowerInvariant() + " vykonal vo vašej vzájomnej partií ťah a dal vám šach. Momentálne sa očakáva na váš. Na stránku s detailami hry sa dostanete kliknutím na linku.";
                 if (pendingCheckMate)
-                    gain = "Hráč " + d.User.Identity.Name.ToLowerInvariant() + " vykonal vo vašej vzájomnej partií ťah a dal vám mat. Partia sa končí súperovým víťazstvom. Na stránku s detailami hry sa dostanete kliknutím na linku.";
+                    notificationText = "Hráč " + d.User.Identity.Name.ToLowerInvariant() + " vykonal vo vašej vzájomnej partií ťah a dal vám mat. Partia sa končí súperovým víťazstvom. Na stránku s detailami hry sa dostanete kliknutím na linku.";
                 if (pendingPat)
-                    gain = "Hráč " + d.User.Identity.Name.ToLowerInvariant() + " vykonal vo vašej vzájomnej partií ťah a dal vám pat. Partia sa končí remízou. Na stránku s detailami hry sa dostanete kliknutím na linku.";
+                    notificationText = "Hráč " + d.User.Identity.Name.ToLowerInvariant() + " vykonal vo vašej vzájomnej partií ťah a dal vám pat. Partia sa končí remízou. Na stránku s detailami hry sa dostanete kliknutím na linku.";
 
                 string msgtt = "insert into Notifications (ToPlayer, Sent, Text, Link) values (@ToPlayer, @Sent, @Text, @Link)";
                 SqlCommand msgg = new SqlCommand(msgtt, myConnection);
                 msgg.Parameters.AddWithValue("@ToPlayer", otherPlayerID);
                 msgg.Parameters.AddWithValue("@Sent", DateTime.Now);
-                msgg.Parameters.AddWithValue("@Text", gain);
+                msgg.Parameters.AddWithValue("@Text", notificationText);
                 msgg.Parameters.AddWithValue("@Link", "Default.aspx?page=10&gid=" + gameId);
                 msgg.ExecuteNonQuery();
                 
@@ -408,7 +408,7 @@ public class Executer
                 d.GameMenu.Visible = true;
                 d.GameHelp.Visible = true;
                 d.GameMenu.Rows.Clear();
-                TableRow offerDRawRow = new TableRow();
+                TableRow offerDrawRow = new TableRow();
                 TableRow giveupRow = new TableRow();
                 TableCell offerDrawCell = new TableCell();
                 TableCell giveupCell = new TableCell();
@@ -426,11 +426,11 @@ public class Executer
 
                 giveupCell.Controls.Add(giveupLink);
 
-                offerDRawRow.Cells.Add(offerDrawCell);
+                offerDrawRow.Cells.Add(offerDrawCell);
                 giveupRow.Cells.Add(giveupCell);
                 
 
-                d.GameMenu.Rows.Add(offerDRawRow);
+                d.GameMenu.Rows.Add(offerDrawRow);
                 d.GameMenu.Rows.Add(giveupRow);
             }
         }
@@ -453,35 +453,35 @@ public class Executer
             {
                 d.GameMenu.Visible = true;
                 d.GameHelp.Visible = false;
-                TableRow offerDRawRow = new TableRow();
-                TableRow giveupRow = new TableRow();
+                TableRow acceptRow = new TableRow();
+                TableRow refuseRow = new TableRow();
                 TableRow textoferRow = new TableRow();
-                TableCell offerDrawCell = new TableCell();
-                TableCell giveupCell = new TableCell();
+                TableCell acceptCell = new TableCell();
+                TableCell refuseCell = new TableCell();
                 TableCell textoferCell = new TableCell();
 
                 d.GameMenu.Rows.Add(textoferRow);
-                d.GameMenu.Rows.Add(offerDRawRow);
-                d.GameMenu.Rows.Add(giveupRow);
+                d.GameMenu.Rows.Add(acceptRow);
+                d.GameMenu.Rows.Add(refuseRow);
 
                 textoferRow.Cells.Add(textoferCell);
-                offerDRawRow.Cells.Add(offerDrawCell);
-                giveupRow.Cells.Add(giveupCell);
+                acceptRow.Cells.Add(acceptCell);
+                refuseRow.Cells.Add(refuseCell);
 
                 textoferCell.Text = "Protihráč vám ponúkol remízu.";
 
-                LinkButton outo_remizu = new LinkButton();
-                LinkButton giveupLink = new LinkButton();
+                LinkButton acceptDrawLink = new LinkButton();
+                LinkButton refuseDrawLink = new LinkButton();
 
-                outo_remizu.Text = "Prijať";
-                outo_remizu.PostBackUrl = "Default.aspx?page=13&gid=" + gameId + "&ans=yes";
+                acceptDrawLink.Text = "Prijať";
+                acceptDrawLink.PostBackUrl = "Default.aspx?page=13&gid=" + gameId + "&ans=yes";
 
-                offerDrawCell.Controls.Add(outo_remizu);
+                acceptCell.Controls.Add(acceptDrawLink);
 
-                giveupLink.Text = "Odmietnuť";
-                giveupLink.PostBackUrl = "Default.aspx?page=13&gid=" + gameId + "&ans=no";
+                refuseDrawLink.Text = "Odmietnuť";
+                refuseDrawLink.PostBackUrl = "Default.aspx?page=13&gid=" + gameId + "&ans=no";
 
-                giveupCell.Controls.Add(giveupLink);
+                refuseCell.Controls.Add(refuseDrawLink);
             }
         }
         myConnection.Close();
@@ -573,20 +573,20 @@ public class Executer
         myConnection.Open();
         string s = "select * from Notifications where Nid = '"+Nid+"'";
         SqlCommand n = new SqlCommand(s, myConnection);
-        int FromID = -1;
+        int ToPlayerID = -1;
         
             SqlDataReader reader = null;
             reader = n.ExecuteReader();
             if (reader.Read())
             {
-                FromID = int.Parse(reader["ToPlayer"].ToString());
+                ToPlayerID = int.Parse(reader["ToPlayer"].ToString());
             }
             reader.Close();
             string ss = "delete from Notifications where Nid = '" + Nid + "'";
             SqlCommand nn = new SqlCommand(ss, myConnection);
             nn.ExecuteNonQuery();
         myConnection.Close();
-        this.notifications(FromID, d);
+        this.notifications(ToPlayerID, d);
     }
     public void sprava(int MsgId, SachovyPortal._Default d)
     {

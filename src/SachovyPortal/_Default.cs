@@ -352,12 +352,12 @@ namespace SachovyPortal
                     {
                         int gid = int.Parse(Request.QueryString["Gid"]);
                         int chessboardCell = -1;
-                        int statusCell = -1;
+                        int selectedChessboardCell = -1;
                         if (Request.QueryString["ccell"] != null)
                             chessboardCell = int.Parse(Request.QueryString["ccell"]);
                         if (Request.QueryString["scell"] != null)
-                            statusCell = int.Parse(Request.QueryString["scell"]);
-                        executer.ShowGame(gid, chessboardCell, statusCell, this);
+                            selectedChessboardCell = int.Parse(Request.QueryString["scell"]);
+                        executer.ShowGame(gid, chessboardCell, selectedChessboardCell, this);
                     }
                 if (User.Identity.IsAuthenticated)
                     if (state.Equals("11"))
@@ -665,8 +665,8 @@ namespace SachovyPortal
             myReader = cmd.ExecuteReader();
             if (myReader.Read())
             {
-                string HimselfUiD = myReader["Nick"].ToString().Trim();
-                if (HimselfUiD.Equals(user.ToLowerInvariant()))
+                string recipientNick = myReader["Nick"].ToString().Trim();
+                if (recipientNick.Equals(user.ToLowerInvariant()))
                 {
                     returnValue = true;
                 }
@@ -1279,14 +1279,14 @@ namespace SachovyPortal
                 new System.Data.SqlClient.SqlCommand(query, myConnection);
                 myReader = cmd.ExecuteReader();
                 myReader.Read();
-                string WhiteID = myReader["Nick"].ToString();
+                string WhiteNick = myReader["Nick"].ToString();
                 myReader.Close();
                 query = "select * from users where Uid = '" + d.BlackID + "'";
                 cmd =
                 new System.Data.SqlClient.SqlCommand(query, myConnection);
                 myReader = cmd.ExecuteReader();
                 myReader.Read();
-                string BlackID = myReader["Nick"].ToString();
+                string BlackNick = myReader["Nick"].ToString();
                 myReader.Close();
                 System.Web.UI.WebControls.TableRow newTablerow = new System.Web.UI.WebControls.TableRow();
                 OpenedGamesTable.Rows.Add(newTablerow);
@@ -1297,15 +1297,15 @@ namespace SachovyPortal
                 System.Web.UI.WebControls.LinkButton newCell3x = new System.Web.UI.WebControls.LinkButton();
                 newCell.Text = Server.HtmlEncode(User.Identity.Name) + " (";
                 // user = whiteplayer
-                if (User.Identity.Name.ToLowerInvariant().Equals(WhiteID.Trim()))
+                if (User.Identity.Name.ToLowerInvariant().Equals(WhiteNick.Trim()))
                 {
                     newCell.Text += "Biely)";
-                    newCell1.Text = Server.HtmlEncode(BlackID) + " (Čierny)";
+                    newCell1.Text = Server.HtmlEncode(BlackNick) + " (Čierny)";
                 }
-                if (User.Identity.Name.ToLowerInvariant().Equals(BlackID.Trim()))
+                if (User.Identity.Name.ToLowerInvariant().Equals(BlackNick.Trim()))
                 {
                     newCell.Text += "Čierny)";
-                    newCell1.Text = Server.HtmlEncode(WhiteID) + " (Biely)";
+                    newCell1.Text = Server.HtmlEncode(WhiteNick) + " (Biely)";
                 }
                 /* Init cellx */
                 newCell3x.Text = "Detaily";
@@ -1324,8 +1324,8 @@ namespace SachovyPortal
                 }
                 myReader.Close();
                 newCell2.Text = (turnCount + 1) + ". ťah ";
-                if(((turnCount%2 == 1)&&(User.Identity.Name.ToLowerInvariant().Equals(BlackID.Trim()))) ||
-                    ((turnCount%2 == 0)&&(User.Identity.Name.ToLowerInvariant().Equals(WhiteID.Trim()))))
+                if(((turnCount%2 == 1)&&(User.Identity.Name.ToLowerInvariant().Equals(BlackNick.Trim()))) ||
+                    ((turnCount%2 == 0)&&(User.Identity.Name.ToLowerInvariant().Equals(WhiteNick.Trim()))))
                 {
                     newCell2.Text += "(môj ťah)";
                     newTablerow.Font.Bold = true;
@@ -1359,14 +1359,14 @@ namespace SachovyPortal
                 new System.Data.SqlClient.SqlCommand(query, myConnection);
                 myReader = cmd.ExecuteReader();
                 myReader.Read();
-                string WhiteID = myReader["Nick"].ToString();
+                string WhiteNick = myReader["Nick"].ToString();
                 myReader.Close();
                 query = "select * from users where Uid = '" + d.BlackID + "'";
                 cmd =
                 new System.Data.SqlClient.SqlCommand(query, myConnection);
                 myReader = cmd.ExecuteReader();
                 myReader.Read();
-                string BlackID = myReader["Nick"].ToString();
+                string BlackNick = myReader["Nick"].ToString();
                 myReader.Close();
                 System.Web.UI.WebControls.TableRow newTablerow = new System.Web.UI.WebControls.TableRow();
                 FinishedGamesTable.Rows.Add(newTablerow);
@@ -1377,15 +1377,15 @@ namespace SachovyPortal
                 System.Web.UI.WebControls.LinkButton newCell3x = new System.Web.UI.WebControls.LinkButton();
                 newCell.Text = Server.HtmlEncode(User.Identity.Name) + " (";
                 // user = whiteplayer
-                if (User.Identity.Name.ToLowerInvariant().Equals(WhiteID.Trim()))
+                if (User.Identity.Name.ToLowerInvariant().Equals(WhiteNick.Trim()))
                 {
                     newCell.Text += "Biely)";
-                    newCell1.Text = Server.HtmlEncode(BlackID) + " (Čierny)";
+                    newCell1.Text = Server.HtmlEncode(BlackNick) + " (Čierny)";
                 }
-                if (User.Identity.Name.ToLowerInvariant().Equals(BlackID.Trim()))
+                if (User.Identity.Name.ToLowerInvariant().Equals(BlackNick.Trim()))
                 {
                     newCell.Text += "Čierny)";
-                    newCell1.Text = Server.HtmlEncode(WhiteID) + " (Biely)";
+                    newCell1.Text = Server.HtmlEncode(WhiteNick) + " (Biely)";
                 }
                 /* Init cellx */
                 newCell3x.Text = "Detaily";
@@ -1399,13 +1399,13 @@ namespace SachovyPortal
                     // remiza
                     newCell2.Text = "Ukončené remízou";
                 }
-                if (((d.Result == 3) && User.Identity.Name.ToLowerInvariant().Equals(WhiteID.Trim())) ||
-                    ((d.Result == 4) && User.Identity.Name.ToLowerInvariant().Equals(BlackID.Trim())))
+                if (((d.Result == 3) && User.Identity.Name.ToLowerInvariant().Equals(WhiteNick.Trim())) ||
+                    ((d.Result == 4) && User.Identity.Name.ToLowerInvariant().Equals(BlackNick.Trim())))
                 {
                     newCell2.Text = "Moje víťazstvo";
                 }
-                if (((d.Result == 4) && User.Identity.Name.ToLowerInvariant().Equals(WhiteID.Trim())) ||
-                    ((d.Result == 3) && User.Identity.Name.ToLowerInvariant().Equals(BlackID.Trim())))
+                if (((d.Result == 4) && User.Identity.Name.ToLowerInvariant().Equals(WhiteNick.Trim())) ||
+                    ((d.Result == 3) && User.Identity.Name.ToLowerInvariant().Equals(BlackNick.Trim())))
                 {
                     newCell2.Text = "Moja prehra";
                 }
