@@ -198,68 +198,65 @@ public class Executer
                     return;
                 }
 
-                Game g1 = g;
-                g1.Result++;
-                g1.Result %= 2;
+                g.Result++;
+                g.Result %= 2;
 
-                char tChessman = g1.state[selX][selY][1];
-                char tTakenChessman = g1.state[clickedCellX][clickedCellY][1];
+                char tChessman = g.state[selX][selY][1];
+                char tTakenChessman = g.state[clickedCellX][clickedCellY][1];
 
-                if (!g1.state[clickedCellX][clickedCellY].Equals("  "))
+                if (!g.state[clickedCellX][clickedCellY].Equals("  "))
                 {
-                    g1.TurnsWODeath = 0;
+                    g.TurnsWODeath = 0;
                 }
-                if (g1.state[selX][selY][1] == 'G')
+                if (g.state[selX][selY][1] == 'G')
                 {
-                    if (g1.Result == 0) g.BlackKingMoved = 1;
-                    if (g1.Result == 1) g.WhiteKingMoved = 1;
+                    if (g.Result == 0) g.BlackKingMoved = 1;
+                    if (g.Result == 1) g.WhiteKingMoved = 1;
                 }
-                g1.state[clickedCellX][clickedCellY] = g1.state[selX][selY];
-                g1.state[selX][selY] = "  ";
+                g.state[clickedCellX][clickedCellY] = g.state[selX][selY];
+                g.state[selX][selY] = "  ";
 
 
 
-                if (g1.state[clickedCellX][clickedCellY].Equals("BG") &&
+                if (g.state[clickedCellX][clickedCellY].Equals("BG") &&
                     clickedCellX == 0 && clickedCellY == 2 &&
                     selX == 0 && selY == 4)
                 {
-                    g1.state[0][3] = "BR";
-                    g1.state[0][0] = "  ";
+                    g.state[0][3] = "BR";
+                    g.state[0][0] = "  ";
                 }
 
-                if (g1.state[clickedCellX][clickedCellY].Equals("BG") &&
+                if (g.state[clickedCellX][clickedCellY].Equals("BG") &&
                     clickedCellX == 0 && clickedCellY == 6 &&
                     selX == 0 && selY == 4)
                 {
-                    g1.state[0][5] = "BR";
-                    g1.state[0][7] = "  ";
+                    g.state[0][5] = "BR";
+                    g.state[0][7] = "  ";
                 }
 
-                if (g1.state[clickedCellX][clickedCellY].Equals("WG") &&
+                if (g.state[clickedCellX][clickedCellY].Equals("WG") &&
                     clickedCellX == 7 && clickedCellY == 2 &&
                     selX == 7 && selY == 4)
                 {
-                    g1.state[7][3] = "WR";
-                    g1.state[7][0] = "  ";
+                    g.state[7][3] = "WR";
+                    g.state[7][0] = "  ";
                 }
 
-                if (g1.state[clickedCellX][clickedCellY].Equals("WG") &&
+                if (g.state[clickedCellX][clickedCellY].Equals("WG") &&
                     clickedCellX == 7 && clickedCellY == 6 &&
                     selX == 7 && selY == 4)
                 {
-                    g1.state[7][5] = "WR";
-                    g1.state[7][7] = "  ";
+                    g.state[7][5] = "WR";
+                    g.state[7][7] = "  ";
                 }
 
 
 
-                if (g1.checkCheck(g1.state[clickedCellX][clickedCellY][0]))
+                if (g.checkCheck(g.state[clickedCellX][clickedCellY][0]))
                 {
                     this.ShowGame(gameId, -1, selectedCell, d);
                     return;
                 }
-
-                g = g1;
 
                 char enPlayer = 'W';
                 if (g.state[clickedCellX][clickedCellY][0] == 'W') enPlayer = 'B';
@@ -606,8 +603,8 @@ public class Executer
             d.MsgTime.Text = "Čas prijatia: " + reader["TimeSent"].ToString();
             d.MsgContent.Text = HttpUtility.HtmlEncode(reader["Message"].ToString());
 
-            d.DeleteMsg.PostBackUrl = "Default.aspx?page=15&Mid=" + int.Parse(reader["MsgId"].ToString());
-            d.ReplyMsg.PostBackUrl = "Default.aspx?page=5&target=" + int.Parse(reader["Uid"].ToString());
+            d.DeleteMsg.PostBackUrl = "Default.aspx?page=15&Mid=" + reader["MsgId"];
+            d.ReplyMsg.PostBackUrl = "Default.aspx?page=5&target=" + reader["Uid"];
         }
         reader.Close();
 

@@ -343,7 +343,7 @@ namespace SachovyPortal
                     if (state.Equals("9"))
                     {
                         int chid = int.Parse(Request.QueryString["Chid"]);
-                        string ans = Request.QueryString["ans"].ToString();
+                        string ans = Request.QueryString["ans"];
                         // Vytvorenie/neakceptovanie hry
                         TryToCreateGame(ans, chid);
                     }
@@ -448,9 +448,9 @@ namespace SachovyPortal
                     return;
                 }
                 int resultvalue = -1;
-                if (Request.QueryString["ans"].ToString().Equals("yes"))
+                if (Request.QueryString["ans"].Equals("yes"))
                     resultvalue = 1;
-                if (Request.QueryString["ans"].ToString().Equals("no"))
+                if (Request.QueryString["ans"].Equals("no"))
                     resultvalue = 0;
                 if (resultvalue < 0)
                     return;
@@ -1151,7 +1151,7 @@ namespace SachovyPortal
                 string query = "select * from Users where uid = @target";
                 System.Data.SqlClient.SqlCommand cmd =
                 new System.Data.SqlClient.SqlCommand(query, myConnection);
-                cmd.Parameters.AddWithValue("@target", Request.QueryString["target"].ToString());
+                cmd.Parameters.AddWithValue("@target", Request.QueryString["target"]);
                 System.Data.SqlClient.SqlDataReader myReader = null;
                 myReader = cmd.ExecuteReader();
                 if (myReader.Read() == true)
